@@ -1,0 +1,150 @@
+using UnityEngine;
+using TMPro;
+using System;
+using UnityEngine.UI;
+
+/// <summary>
+/// Drives the memory sequence: prompt, then maze, then dialogue and image. currentIdx picks the
+/// memory and only advances after a success.
+/// </summary>
+public class EventMemoryManager : MonoBehaviour
+{
+    public static EventMemoryManager Instance;
+
+    [SerializeField] EventMemory[] memoryData;
+    int currentIdx = 0;
+
+    public static event Action OnStartedEventMemory;
+
+    // Prompt
+    [SerializeField] EventMemoryPrompt prompt;
+    [SerializeField] NarrationDialogue dialogue;
+
+    [SerializeField] GameObject dialogueTextBackground;
+    [SerializeField] Image image;
+    [SerializeField] Animator imageAnim;
+
+    [SerializeField] DrawLineMouseDrag mouseControl;
+
+    EventMemory currentEventMemory;
+    Maze currentMaze;
+
+    // Componenets
+    [SerializeField] GameObject brainPowerObject;
+
+    void Awake() {
+        Instance = this;
+    }
+
+    void OnDestroy() {
+        Instance = null;
+    }
+       
+
+    // Start is called before the first frame update    
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+
+    public bool AttemptEventMemory() {
+        // Returns false once every entry in memoryData has been completed, and leaves the game
+        // state untouched.
+        if (currentIdx >= memoryData.Length) return false;
+
+        AudioManager.Instance.PlaySFX("EventMemoryFound");
+        PlayerNeuron.Instance.SetState(GamePlayState.Event);
+
+        LineManager.Instance.ActivateLines(false);
+
+        Instantiate(prompt); // Start prompt
+        return true;
+    }
+
+    public void StartEventMemory() {
+        AudioManager.Instance.PlaySFX("ButtonClick");
+        OnStartedEventMemory?.Invoke();
+
+        mouseControl.gameObject.SetActive(true);
+       
+        //Instantiate Current Maze
+        currentEventMemory = memoryData[currentIdx];
+
+        Vector3 currentCamera = Camera.main.transform.position;
+        // Places the maze at the camera's x and y with z = 10.
+        currentCamera.z = 10;
+
+        currentMaze = Instantiate(currentEventMemory.Maze, currentCamera, Quaternion.identity);
+
+        brainPowerObject.SetActive(false);
+        LightManager.Instance.InsideEventMemory(true);
+    }
+
+    public void CompletedEventMemory() {
+        AudioManager.Instance.PlaySFX("EventMemorySuccess");
+        BackToGameplayLighting();
+        PlayerNeuron.Instance.AddMemory();
+        PlayerNeuron.Instance.SetState(GamePlayState.Play);
+
+        // Only after a successful maze is the pending link between pointNeuron and tryNeuron
+        // actually made.
+        var sendInfoNeuron = PlayerNeuron.Instance.pointNeuron;
+        var receiverInfoNeuron = PlayerNeuron.Instance.tryNeuron;
+
+        PlayerNeuron.Instance.MakeConnection(sendInfoNeuron, receiverInfoNeuron);
+
+        dialogueTextBackground.SetActive(true);
+        dialogue.gameObject.SetActive(true);
+        image.gameObject.SetActive(true);
+
+        dialogue.ShowMessage(currentEventMemory.EventDialogue);
+        imageAnim.enabled = false;       
+
+        image.sprite = currentEventMemory.Sprite;
+        // The animator stays off while the sprite is swapped, then restarts after 0.2 s with the
+        // memory index. currentIdx is still unchanged at that point, because HideImage runs at 4
+        // s.
+        Invoke("DelayAnimation", 0.2f);
+        Invoke("HideImage", 4f);
+    }
+
+    void DelayAnimation() {
+        imageAnim.enabled = true;
+        imageAnim.SetInteger("memory", (currentIdx));
+    }
+
+    void HideImage()
+    {
+        dialogueTextBackground.SetActive(false);
+        image.gameObject.SetActive(false);
+        // Advances only on success and only after 4 s. A failure leaves the same memory to retry.
+        currentIdx++;
+    }
+
+    public void FailedEventMemory() {
+        AudioManager.Instance.PlaySFX("EventMemoryFailed");
+        BackToGameplayLighting();       
+        PlayerNeuron.Instance.SetState(GamePlayState.Play);
+
+        dialogue.gameObject.SetActive(true);
+        dialogue.ShowMessage("You Failed To Remember The Memory");
+    }
+
+    void BackToGameplayLighting() {
+        image.gameObject.SetActive(false);
+
+        brainPowerObject.SetActive(true);
+        LineManager.Instance.ActivateLines(true);
+        LightManager.Instance.InsideEventMemory(false);
+
+        mouseControl.gameObject.SetActive(false);
+        // Assumes StartEventMemory has run, because currentMaze is destroyed here.
+        Destroy(currentMaze.gameObject);
+    }
+}
