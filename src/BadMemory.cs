@@ -56,7 +56,7 @@ public class BadMemory : MonoBehaviour
             else if (hitCollider.gameObject == currentObject) { 
                 continue; 
             }
-            else if (hitCollider.gameObject.GetComponent<NeutralNeurons>().state != NeuronState.Inactive) {
+            else if (hitCollider.gameObject.GetComponent<NeutralNeurons>().state != NeuronState.Neutral) {
                 continue;
             }
 

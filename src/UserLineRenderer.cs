@@ -83,8 +83,8 @@ public class UserLineRenderer : MonoBehaviour
                 isGrabbing = false;
                 return;
             }
-            // Only Inactive neurons can be targets. Captured ones reject the release.
-            if (rayHit.collider.GetComponent<NeutralNeurons>().state != NeuronState.Inactive) //Clicked an enemy neuron
+            // Only Neutral neurons can be targets. Captured ones reject the release.
+            if (rayHit.collider.GetComponent<NeutralNeurons>().state != NeuronState.Neutral) //Clicked an enemy neuron
             {
                 line.SetPosition(0, Vector3.zero);
                 line.SetPosition(1, Vector3.zero);
