@@ -90,14 +90,20 @@ namespace StandIn
             events = null;
             Screen.fullScreen = false;
             pendingScene = firstScene;
-            Frame();
-            for (string line; !quitting && (line = input.ReadLine()) != null;)
+            try
             {
-                line = line.Trim();
-                if (line.Length > 0 && !line.StartsWith("#")) Command(line);
+                Frame();
+                for (string line; !quitting && (line = input.ReadLine()) != null;)
+                {
+                    line = line.Trim();
+                    if (line.Length > 0 && !line.StartsWith("#")) Command(line);
+                }
             }
-            foreach (var root in Roots().ToList()) DestroyNow(root);
-            output.Flush();
+            finally
+            {
+                foreach (var root in Roots().ToList()) DestroyNow(root);
+                output.Flush();
+            }
         }
 
         static IEnumerable<GameObject> Roots() => objects.Where(o => o.transform.parent is null);

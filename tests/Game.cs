@@ -42,20 +42,22 @@ sealed class Game : TextReader
     public override string ReadLine() => commands.MoveNext() ? commands.Current : null;
 
     /// <summary>Each screen printed, from its scene's name on.</summary>
-    public List<string> Screens => Output.Split("screen ").Skip(1).ToList();
+    public List<string> Screens => ("\n" + Output).Split("\nscreen ").Skip(1).ToList();
 
     /// <summary>The lines of the last screen printed.</summary>
-    public List<string> Screen => Output.Substring(Output.LastIndexOf("screen ", StringComparison.Ordinal)).Split('\n').Skip(1).Select(l => l.TrimEnd()).ToList();
+    public List<string> Screen => Screens.LastOrDefault()?.Split('\n').Skip(1).ToList() ?? new List<string>();
 
     public bool Shows(string name) => Screen.Any(l => l.Trim() == name || l.Trim().StartsWith(name + " "));
     public string Line(string name) => Screen.First(l => l.Trim() == name || l.Trim().StartsWith(name + " ")).Trim();
+    public (float x, float y) Position(string name) => Points(Line(name)).First();
+
     public int Count(string text) => Regex.Matches(Output, Regex.Escape(text)).Count;
 
     /// <summary>The neurons on the last screen: where they stand and their animator's state.</summary>
-    public List<(float x, float y, string anim)> Neurons => Screen
-        .Select(l => Regex.Match(l, @"^Neuron\(Clone\) \((\S+), (\S+)\) anim (.*)$")).Where(m => m.Success)
-        .Select(m => (float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), m.Groups[3].Value))
-        .ToList();
+    public List<(float x, float y, string anim)> Neurons => NeuronsOn(string.Join('\n', Screen));
+
+    public List<(float x, float y, string anim)> NeuronsOn(string screen) => screen.Split('\n').Where(l => l.StartsWith("Neuron(Clone) "))
+        .Select(l => (Points(l).First().x, Points(l).First().y, l.Substring(l.IndexOf(" anim ") + 6))).ToList();
 
     public static string At(float x, float y) => string.Create(CultureInfo.InvariantCulture, $"{x} {y}");
 
@@ -69,23 +71,29 @@ sealed class Game : TextReader
         new[] { "down " + At(from.x, from.y), "move " + At(to.x, to.y), "up " + At(to.x, to.y) };
 
     /// <summary>
-    /// Links neurons from the player outwards, each time to the Neutral neuron within its light nearest to
-    /// the current one, until the event memory's prompt shows or no such neuron is left.
+    /// Links neurons from the current one (where the last cyan link ends, or the player), each time to the
+    /// nearest Neutral neuron within 3.5 of the player or of a claimed neuron, until the event memory's
+    /// prompt shows or no such neuron is left.
     /// </summary>
     public IEnumerable<string> ClaimUntilPrompt(int most = 12)
     {
-        (float x, float y) current = (0, 0);
-        for (int i = 0; i < most && !Shows("EventMemoryPrompt(Clone)"); i++)
+        for (int i = 0; i < most; i++)
         {
             yield return "wait 2";
             yield return "screen";
-            var target = Neurons.Where(n => n.anim == "isNeutral" && Distance((n.x, n.y), (0, 0)) < 3.5f)
-                .OrderBy(n => Distance((n.x, n.y), current)).Select(n => ((float x, float y)?)(n.x, n.y)).FirstOrDefault();
-            if (target == null) yield break;
-            foreach (var command in Drag(current, target.Value)) yield return command;
-            yield return "wait " + string.Create(CultureInfo.InvariantCulture, $"{Math.Clamp(Distance(current, target.Value) / 3, 1, 5) + 0.1f}");
-            yield return "screen";
-            if (Neurons.Any(n => (n.x, n.y) == target.Value && n.anim == "isBlue")) current = target.Value;
+            if (Shows("EventMemoryPrompt(Clone)")) yield break;
+            var link = Screen.LastOrDefault(l => l.StartsWith("Line(Clone) (0, 0) line cyan"));
+            var current = link == null ? (0f, 0f) : Points(link).Last();
+            var lights = Neurons.Where(n => n.anim == "isBlue").Select(n => (n.x, n.y)).Append((0f, 0f)).ToList();
+            var targets = Neurons.Where(n => n.anim == "isNeutral" && lights.Any(l => Distance((n.x, n.y), l) < 3.5f)).Select(n => (n.x, n.y)).ToList();
+            if (targets.Count == 0) yield break;
+            var target = targets.OrderBy(t => Distance(t, current)).First();
+            foreach (var command in Drag(current, target)) yield return command;
+            yield return "wait " + string.Create(CultureInfo.InvariantCulture, $"{Math.Clamp(Distance(current, target) / 3, 1, 5) + 0.1f}");
         }
+        yield return "screen";
     }
+
+    static IEnumerable<(float x, float y)> Points(string line) => Regex.Matches(line, @"\((\S+), (\S+)\)").Select(m =>
+        (float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)));
 }
