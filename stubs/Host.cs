@@ -96,7 +96,9 @@ namespace StandIn
                 for (string line; !quitting && (line = input.ReadLine()) != null;)
                 {
                     line = line.Trim();
-                    if (line.Length > 0 && !line.StartsWith("#")) Command(line);
+                    if (line.Length == 0 || line.StartsWith("#")) continue;
+                    try { Command(line); }
+                    catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { output.WriteLine("unknown command " + line); }
                 }
             }
             finally
