@@ -386,8 +386,6 @@ namespace StandIn
             {
                 case Object o:
                     return map.TryGetValue(o, out var mapped) ? mapped : o;
-                case Delegate d:
-                    return d.Target != null && map.TryGetValue(d.Target, out var target) ? Delegate.CreateDelegate(d.GetType(), target, d.Method) : d;
                 case Array array:
                     var newArray = (Array)array.Clone();
                     for (int i = 0; i < array.Length; i++) newArray.SetValue(CopyValue(array.GetValue(i), map), i);
