@@ -56,6 +56,9 @@ public class BadMemory : MonoBehaviour
             else if (hitCollider.gameObject == currentObject) { 
                 continue; 
             }
+            else if (hitCollider.gameObject.GetComponent<NeutralNeurons>() == null) {
+                continue;
+            }
             else if (hitCollider.gameObject.GetComponent<NeutralNeurons>().state != NeuronState.Neutral) {
                 continue;
             }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Like BadMemory but faster and less filtered. Every 1 to 2 seconds it links to the nearest
-/// collider in range that is not already passed, whatever the game state or neuron state.
+/// neuron in range that is not already passed, whatever the game state or neuron state.
 /// </summary>
 public class CancerCell : MonoBehaviour
 {
@@ -38,12 +38,15 @@ public class CancerCell : MonoBehaviour
         int i = 0;
         foreach (var hitCollider in hitColliders)
         {
-            // Only passed objects and the current node are excluded. The player neuron and neurons
-            // already captured by others stay candidates.
+            // Passed objects, the current node and colliders without NeutralNeurons (the player
+            // neuron, the maze) are excluded. Neurons already captured by others stay candidates.
             if (passedObjects.Contains(hitCollider.gameObject)) {
                 continue;
             }
             else if (hitCollider.gameObject == currentObject) {
+                continue;
+            }
+            else if (hitCollider.gameObject.GetComponent<NeutralNeurons>() == null) {
                 continue;
             }
 

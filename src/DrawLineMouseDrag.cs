@@ -146,6 +146,9 @@ public class DrawLineMouseDrag : MonoBehaviour
         }
 
         mesh.SetIndices(newIndices, MeshTopology.Triangles, 0);
+        // The previous mesh is released, as one is baked every physics step of a drag.
+        if (meshCollider.sharedMesh != null)
+            Destroy(meshCollider.sharedMesh);
         meshCollider.sharedMesh = mesh;
     }
 

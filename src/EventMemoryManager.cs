@@ -107,24 +107,23 @@ public class EventMemoryManager : MonoBehaviour
         imageAnim.enabled = false;       
 
         image.sprite = currentEventMemory.Sprite;
+        // Advances only on success, at once, so a memory started while the image shows is the next one.
+        currentIdx++;
         // The animator stays off while the sprite is swapped, then restarts after 0.2 s with the
-        // memory index. currentIdx is still unchanged at that point, because HideImage runs at 4
-        // s.
+        // index of the memory just completed.
         Invoke("DelayAnimation", 0.2f);
         Invoke("HideImage", 4f);
     }
 
     void DelayAnimation() {
         imageAnim.enabled = true;
-        imageAnim.SetInteger("memory", (currentIdx));
+        imageAnim.SetInteger("memory", (currentIdx - 1));
     }
 
     void HideImage()
     {
         dialogueTextBackground.SetActive(false);
         image.gameObject.SetActive(false);
-        // Advances only on success and only after 4 s. A failure leaves the same memory to retry.
-        currentIdx++;
     }
 
     public void FailedEventMemory() {

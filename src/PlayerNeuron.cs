@@ -105,7 +105,9 @@ public class PlayerNeuron : MonoBehaviour
 
     private void OnDestroy()
     {
-        _instance = null;
+        // Only the registered instance clears the slot.
+        if (ReferenceEquals(_instance, this))
+            _instance = null;
     }
 
     private void Start()
@@ -269,7 +271,7 @@ public class PlayerNeuron : MonoBehaviour
         {
             runTimer = false;
             captureTimerObject.SetActive(false);
-            Destroy(line);
+            Destroy(line.gameObject);
 
             state = GamePlayState.Play;
             float rand = Random.value;

@@ -148,6 +148,13 @@ public class GameTests
         Assert.EndsWith("anim isDead", game.Screen.First(l => l.StartsWith("Neuron(Clone) " + taken)));
         var output = game.Output;
         Assert.True(output.IndexOf("sound SFX CellInfected") < output.IndexOf("sound SFX CellDead"));
+
+        // With seed 27 the event memory's maze is laid within its reach: its pieces are no neurons to link.
+        var maze = Game.Play(27, g => Game.Start().Concat(g.ClaimUntilPrompt()).Concat(new[] { "wait 5", "click StartButton", "wait 3", "screen" }));
+        var end = maze.Line("End");
+        Assert.True(Game.Distance(maze.Position("End"), (14, 0)) < 10);
+        Assert.DoesNotContain(maze.Screen, l => l.StartsWith("Line(Clone)") && l.EndsWith(end.Substring(end.IndexOf('('))));
+        Assert.DoesNotContain("CancerCell", maze.Log);
     }
 
     [Fact]
