@@ -43,7 +43,7 @@ public class BadMemory : MonoBehaviour
         // measured from currentObject.
         hitColliders = Physics2D.OverlapCircleAll(new Vector2(transform.position.x, transform.position.y), checkRadius);
 
-        float storedNumber = 0f;
+        float closestDistance = 0f;
         int i = 0;
         foreach (var hitCollider in hitColliders)
         {
@@ -69,17 +69,17 @@ public class BadMemory : MonoBehaviour
             {
                 objectHolder = hitCollider.gameObject;
 
-                storedNumber = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
+                closestDistance = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
 
                 i++;
             }
             else
             {
-                if (Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position) < storedNumber)
+                if (Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position) < closestDistance)
                 {
                     objectHolder = hitCollider.gameObject;
 
-                    storedNumber = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
+                    closestDistance = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
                 }
             }
         }

@@ -34,7 +34,7 @@ public class CancerCell : MonoBehaviour
         // Always searches around this object's position, not around currentObject.
         hitColliders = Physics2D.OverlapCircleAll(new Vector2(transform.position.x, transform.position.y), checkRadius);
 
-        float storedNumber = 0f;
+        float closestDistance = 0f;
         int i = 0;
         foreach (var hitCollider in hitColliders)
         {
@@ -55,19 +55,19 @@ public class CancerCell : MonoBehaviour
             {
                 objectHolder = hitCollider.gameObject;
 
-                storedNumber = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
+                closestDistance = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
 
                 i++;
                 Debug.Log("Assigned Collision Initial");
             }
             else
             {
-                if (Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position) < storedNumber)
+                if (Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position) < closestDistance)
                 {
                     objectHolder = hitCollider.gameObject;
 
-                    storedNumber = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
-                    Debug.Log($"Assigned Collider with distance: {storedNumber.ToString()}");
+                    closestDistance = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
+                    Debug.Log($"Assigned Collider with distance: {closestDistance.ToString()}");
                 }
             }
         }

@@ -29,7 +29,7 @@ public class EventMemoryManager : MonoBehaviour
     EventMemory currentEventMemory;
     Maze currentMaze;
 
-    // Componenets
+    // Components
     [SerializeField] GameObject brainPowerObject;
 
     void Awake() {
@@ -76,11 +76,11 @@ public class EventMemoryManager : MonoBehaviour
         //Instantiate Current Maze
         currentEventMemory = memoryData[currentIdx];
 
-        Vector3 currentCamera = Camera.main.transform.position;
+        Vector3 mazePosition = Camera.main.transform.position;
         // Places the maze at the camera's x and y with z = 10.
-        currentCamera.z = 10;
+        mazePosition.z = 10;
 
-        currentMaze = Instantiate(currentEventMemory.Maze, currentCamera, Quaternion.identity);
+        currentMaze = Instantiate(currentEventMemory.Maze, mazePosition, Quaternion.identity);
 
         brainPowerObject.SetActive(false);
         LightManager.Instance.InsideEventMemory(true);

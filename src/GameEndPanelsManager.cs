@@ -63,7 +63,7 @@ public class GameEndPanelsManager : MonoBehaviour
 
     public void InitEnd(int goodCount, int badCount, int memoryCount)
     {
-        bool x = false;
+        bool hasWon = false;
         GoodCountTMP.text = goodCount.ToString();
         BadCountTMP.text = badCount.ToString();
 
@@ -75,19 +75,19 @@ public class GameEndPanelsManager : MonoBehaviour
         if (goodCount <= badCount)
         {
             WinLoseTMP.text = "You Forgot!";
-            x = false;
+            hasWon = false;
 
             image.sprite = sprites[0];
         }
         else
         {
             WinLoseTMP.text = "You Remembered!";
-            x = true;
+            hasWon = true;
 
             image.sprite = sprites[1];
         }
 
-        StartCoroutine(EndShow(x));
+        StartCoroutine(EndShow(hasWon));
     }
 
     /// <summary>

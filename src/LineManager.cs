@@ -22,9 +22,9 @@ public class LineManager : MonoBehaviour
     /// </summary>
     public LineRenderer GetLine()
     {
-        LineRenderer tempLine = Instantiate(linePrefab);
-        lineRendererList.Add(tempLine);
-        return tempLine;
+        LineRenderer line = Instantiate(linePrefab);
+        lineRendererList.Add(line);
+        return line;
     }
 
     public void ActivateLines(bool active)

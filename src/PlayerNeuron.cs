@@ -402,24 +402,24 @@ public class PlayerNeuron : MonoBehaviour
     /// </summary>
     public int CountAvailableNeurons()
     {
-        NeutralNeurons[] arr = FindObjectsOfType<NeutralNeurons>();
+        NeutralNeurons[] neurons = FindObjectsOfType<NeutralNeurons>();
         
         totalNeurons = 0;
         badNeurons = 0;
         claimedNeurons = 0;
         cancerNeurons = 0;
 
-        foreach (var a in arr)
+        foreach (var neuron in neurons)
         {
             totalNeurons++;
 
-            if (a.state == NeuronState.PlayerCaptured)
+            if (neuron.state == NeuronState.PlayerCaptured)
                 claimedNeurons++;
 
-            if (a.state == NeuronState.BadMemoryCaptured)
+            if (neuron.state == NeuronState.BadMemoryCaptured)
                 badNeurons++;
 
-            if (a.state == NeuronState.CancerCaptured || a.state == NeuronState.Dead)
+            if (neuron.state == NeuronState.CancerCaptured || neuron.state == NeuronState.Dead)
                 cancerNeurons++;
         }
 
