@@ -67,7 +67,7 @@ public class CancerCell : MonoBehaviour
                     objectHolder = hitCollider.gameObject;
 
                     closestDistance = Vector3.Distance(currentObject.transform.position, hitCollider.gameObject.transform.position);
-                    Debug.Log($"Assigned Collider with distance: {closestDistance.ToString()}");
+                    Debug.Log($"Assigned Collider with distance: {closestDistance}");
                 }
             }
         }

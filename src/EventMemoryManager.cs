@@ -94,10 +94,7 @@ public class EventMemoryManager : MonoBehaviour
 
         // Only after a successful maze is the pending link between pointNeuron and tryNeuron
         // actually made.
-        var sendInfoNeuron = PlayerNeuron.Instance.pointNeuron;
-        var receiverInfoNeuron = PlayerNeuron.Instance.tryNeuron;
-
-        PlayerNeuron.Instance.MakeConnection(sendInfoNeuron, receiverInfoNeuron);
+        PlayerNeuron.Instance.MakeConnection(PlayerNeuron.Instance.pointNeuron, PlayerNeuron.Instance.tryNeuron);
 
         dialogueTextBackground.SetActive(true);
         dialogue.gameObject.SetActive(true);
@@ -117,7 +114,7 @@ public class EventMemoryManager : MonoBehaviour
 
     void DelayAnimation() {
         imageAnim.enabled = true;
-        imageAnim.SetInteger("memory", (currentIdx - 1));
+        imageAnim.SetInteger("memory", currentIdx - 1);
     }
 
     void HideImage()

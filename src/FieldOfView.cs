@@ -26,10 +26,9 @@ public class FieldOfView : MonoBehaviour
         StartCoroutine(UpdateLight(3));
     }
 
-    IEnumerator UpdateLight(float value)
+    IEnumerator UpdateLight(float targetValue)
     {
         var originValue = light.pointLightOuterRadius;
-        var targetValue = value;
 
         // t steps by deltaTime / fadeTime, so with fadeTime 2 the fade takes about 2 s. The loop
         // exits before t reaches 1, so the final radius sits just short of the target.

@@ -276,7 +276,7 @@ public class PlayerNeuron : MonoBehaviour
             state = GamePlayState.Play;
             float rand = Random.value;
             
-            Debug.Log("Chance: " + (rand*100).ToString() + "%");
+            Debug.Log("Chance: " + rand * 100 + "%");
 
             // 80% of finished timers try to connect; MakeConnection can still fail on the light
             // check.
@@ -364,8 +364,7 @@ public class PlayerNeuron : MonoBehaviour
     private void RefundBP()
     {
         // Returns 80% of the capture cost whenever MakeConnection runs; a cost of 10 refunds 8.
-        float value = bpCaptureCost * 0.8f;
-        brainPower.value += value;
+        brainPower.value += bpCaptureCost * 0.8f;
         brainPowerValue = Mathf.RoundToInt(brainPower.value);
     }
 
@@ -423,7 +422,7 @@ public class PlayerNeuron : MonoBehaviour
                 cancerNeurons++;
         }
 
-        Debug.Log("total left: " + (totalNeurons - (badNeurons + claimedNeurons + cancerNeurons)).ToString());
+        Debug.Log("total left: " + (totalNeurons - (badNeurons + claimedNeurons + cancerNeurons)));
 
         return totalNeurons - (badNeurons + claimedNeurons + cancerNeurons);
     }
